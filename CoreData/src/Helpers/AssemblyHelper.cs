@@ -1,0 +1,12 @@
+using System.Reflection;
+
+namespace Core.Data.Helpers
+{
+    public static class AssemblyHelper
+    {
+        /// <summary>
+        /// The name of the running program: its entry assembly, or this library when none is known.
+        /// </summary>
+        public static string GetAppName => (Assembly.GetEntryAssembly() ?? typeof(AssemblyHelper).Assembly).GetName().Name;
+    }
+}
