@@ -14,6 +14,8 @@ namespace Service.Core
 
         public static bool StorageFtp { get; private set; }
 
+        public static bool StorageS3 { get; private set; }
+
         public static bool StorageGarsatra { get; private set; } = true;
 
         /// <summary>

@@ -16,6 +16,11 @@ namespace Service.Core.Transport
 
         private HttpWebRequest _request;
 
+        /// <summary>
+        /// The request SetupRequest prepared.
+        /// </summary>
+        protected HttpWebRequest Request => _request;
+
         protected abstract string Method { get; }
 
         protected virtual string ContentType => null;
