@@ -7,6 +7,7 @@ using Core.Data.Logger;
 using Core.Data.Managers;
 using Service.AmazonS3.Properties;
 using Service.AmazonS3.Transport;
+using Service.Core.Transport;
 
 namespace Service.AmazonS3.Commands
 {
