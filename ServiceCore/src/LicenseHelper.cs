@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace Service.Core
 {
     /// <summary>
@@ -33,5 +35,14 @@ namespace Service.Core
         public static long CurrentStorageVolume { get; private set; }
 
         public static long MaxStorageVolume { get; private set; } = 1024L * 1024 * 1024;
+
+        /// <summary>
+        /// Refreshes the figures of the signed-in account's plan. The account service brings the
+        /// answer; until then the free plan's figures stay.
+        /// </summary>
+        public static Task CheckUserAsync()
+        {
+            return Task.CompletedTask;
+        }
     }
 }

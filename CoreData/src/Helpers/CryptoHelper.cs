@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using Core.Data.Logger;
+using Microsoft.Win32;
 
 namespace Core.Data.Helpers
 {
@@ -42,6 +44,44 @@ namespace Core.Data.Helpers
             {
                 LogManager.WriteExceptionToLog(nameof(CryptoHelper) + "." + nameof(Decrypt) + " from " + source, ex);
                 return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// The MD5 hash of the file's bytes in lower-case hex.
+        /// </summary>
+        public static string CalculateMD5(string file)
+        {
+            using (var md5 = MD5.Create())
+            using (var stream = File.OpenRead(file))
+            {
+                return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty).ToLowerInvariant();
+            }
+        }
+
+        /// <summary>
+        /// A lasting identifier of this machine: the machine GUID Windows keeps, else one made from the
+        /// machine name.
+        /// </summary>
+        public static string GetDeviceUUID()
+        {
+            try
+            {
+                using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Cryptography"))
+                {
+                    if (key?.GetValue("MachineGuid") is string id && id.Length > 0)
+                    {
+                        return id;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.WriteExceptionToLog(nameof(CryptoHelper), nameof(GetDeviceUUID), ex);
+            }
+            using (var md5 = MD5.Create())
+            {
+                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName))).ToString();
             }
         }
     }
