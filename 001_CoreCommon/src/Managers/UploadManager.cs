@@ -1,13 +1,12 @@
 using Core.Common.Entities.Settings;
 using Core.Common.Language;
 using Core.Common.Properties;
-using Core.Common.ViewModel.SystemTools;
 using Core.Data;
 using Core.Data.Helpers;
 using Core.Data.Logger;
+using Core.Data.Managers;
 using Service.Core;
 using Service.Core.Managers;
-using Service.Core.Uploaders.Interfaces;
 using System;
 using System.Diagnostics;
 using System.IO;

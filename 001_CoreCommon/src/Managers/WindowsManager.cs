@@ -1,4 +1,3 @@
-using Core.Common.Entities.Uploads;
 using Core.Common.UI;
 using Core.Data;
 

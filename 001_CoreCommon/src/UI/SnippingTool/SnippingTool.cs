@@ -18,6 +18,7 @@ using Core.Data;
 using Core.Data.Commands;
 using Core.Data.Helpers;
 using Core.Data.Logger;
+using Core.Data.Managers;
 using EventHook;
 using EventHook.Hooks;
 using Point = System.Windows.Point;

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Core.Common.Extensions;
 using Core.Common.Helpers;
 using Core.Common.Language;
 using Core.Common.Properties;

@@ -154,7 +154,7 @@ namespace Core.Common.UI.SnippingTool
                 // screen that holds the cursor.
                 if (_instance.IsClicked)
                 {
-                    if (_instance.HorizontalCurrent == SnippingTool.HorizontalCurrent.Right)
+                    if (_instance.HorizontalCurrent == HorizontalSnippingDirection.LeftToRight)
                     {
                         if (curPos.X + widthMagnifier + magnifierMargin > screen.Right)
                             left = curPos.X - widthMagnifier - magnifierMargin;
@@ -169,7 +169,7 @@ namespace Core.Common.UI.SnippingTool
                             left = curPos.X - widthMagnifier - magnifierMargin;
                     }
 
-                    if (_instance.VerticalCurrent == SnippingTool.VerticalCurrent.Bottom)
+                    if (_instance.VerticalCurrent == VerticalSnippingDirection.TopToBottom)
                     {
                         if (curPos.Y + heightMagnifier + magnifierMargin > screen.Bottom)
                             top = curPos.Y - heightMagnifier - magnifierMargin;
