@@ -95,10 +95,9 @@ namespace Core.Common
 			{
 				uploadCommand.CommandFinished += (sender, args) => OnUploaded();
 
-				// Waits up to 60 seconds off the UI thread. On timeout the command is skipped; if
-				// preparation failed the token is cancelled and Wait throws
-				// OperationCanceledException on this pool thread.
-				if (FileReadySignal.Wait(TimeSpan.FromSeconds(60), Token))
+				// Waits up to 60 seconds off the UI thread. On timeout the command is skipped, and so
+				// it is when preparation failed and cancelled the token.
+				if (WaitHandle.WaitAny(new[] { FileReadySignal.WaitHandle, Token.WaitHandle }, TimeSpan.FromSeconds(60)) == 0)
 				{
 					uploadCommand.Execute();
 				}
