@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.Versioning;
 using Microsoft.Win32;
 
 namespace Core.Data.Helpers
@@ -17,8 +19,9 @@ namespace Core.Data.Helpers
         };
 
         /// <summary>
-        /// The installed .NET Framework version from the Release value in the registry, or the version
-        /// of the running framework when the registry does not tell.
+        /// The installed .NET Framework version from the Release value in the registry; when the registry
+        /// does not tell (Mono), the framework this library is built for, which the running one provides.
+        /// Environment.Version can't stand in: it is 4.0.30319.42000 for every framework from 4.6 on.
         /// </summary>
         public static Version GetNetFrameworkVersion()
         {
@@ -41,7 +44,8 @@ namespace Core.Data.Helpers
             catch (Exception)
             {
             }
-            return Environment.Version;
+            var target = typeof(SystemInfoHelper).Assembly.GetCustomAttribute<TargetFrameworkAttribute>();
+            return target != null ? new FrameworkName(target.FrameworkName).Version : Environment.Version;
         }
     }
 }
