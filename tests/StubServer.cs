@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Text;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 
@@ -12,12 +13,15 @@ namespace Tests
     /// </summary>
     internal static class StubServer
     {
+        private static readonly string Host = Environment.GetEnvironmentVariable("STUB_HOST") ?? "127.0.0.1";
+        private static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("STUB_PORT") ?? "8888");
+
         static StubServer()
         {
             var settings = Service.Core.Properties.Settings.Default;
             settings.IsProxyEnabled = true;
-            settings.ProxyHost = Environment.GetEnvironmentVariable("STUB_HOST") ?? "127.0.0.1";
-            settings.ProxyPort = int.Parse(Environment.GetEnvironmentVariable("STUB_PORT") ?? "8888");
+            settings.ProxyHost = Host;
+            settings.ProxyPort = Port;
             settings.ProxyUserName = "";
 
             var ca = new X509Certificate2(Environment.GetEnvironmentVariable("STUB_CA_FILE") ?? "/tmp/test-servers/stub/ca.pem");
@@ -41,6 +45,19 @@ namespace Tests
         /// </summary>
         public static void Use()
         {
+        }
+
+        /// <summary>
+        /// Calls a test control endpoint of the stub server directly: a GET, or a POST of the body
+        /// when one is given. Gives the answer's text.
+        /// </summary>
+        public static string Control(string nameAndQuery, byte[] body = null)
+        {
+            using (var client = new WebClient { Proxy = null })
+            {
+                var address = $"http://{Host}:{Port}/_control/{nameAndQuery}";
+                return body == null ? client.DownloadString(address) : Encoding.UTF8.GetString(client.UploadData(address, body));
+            }
         }
     }
 }
