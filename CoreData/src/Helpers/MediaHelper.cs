@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -47,6 +48,46 @@ namespace Core.Data.Helpers
             var source = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             source.Freeze();
             return source;
+        }
+
+        /// <summary>
+        /// The file's picture, decoded now, for an image file; null for a file that is no image
+        /// WPF can decode or can't be read.
+        /// </summary>
+        public static ImageSource GetPreview(string filePath)
+        {
+            try
+            {
+                var image = new BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.UriSource = new Uri(Path.GetFullPath(filePath));
+                image.EndInit();
+                image.Freeze();
+                return image;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The image as PNG bytes; null for no image.
+        /// </summary>
+        public static byte[] ImageToByteArray(BitmapSource image)
+        {
+            if (image == null)
+            {
+                return null;
+            }
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(image));
+            using (var stream = new MemoryStream())
+            {
+                encoder.Save(stream);
+                return stream.ToArray();
+            }
         }
 
         /// <summary>

@@ -38,5 +38,13 @@ namespace Core.Data.Helpers
 
             return result.ToString();
         }
+
+        /// <summary>
+        /// The extension without its leading dot, as plan limits name extensions: ".png" gives "png".
+        /// </summary>
+        public static string GetSimpleExtension(string extension)
+        {
+            return (extension ?? string.Empty).TrimStart('.');
+        }
     }
 }

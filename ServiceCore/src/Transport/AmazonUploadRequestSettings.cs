@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
-using System.Web;
 using Core.Data.Managers;
 
 namespace Service.Core.Transport
@@ -33,7 +32,7 @@ namespace Service.Core.Transport
             _filePath = filePath;
             _progressKey = progressKey;
             ContentLength = new FileInfo(filePath).Length;
-            ContentType = MimeMapping.GetMimeMapping(filePath);
+            ContentType = Mimes.GetMimeType(System.IO.Path.GetExtension(filePath));
             using (var file = File.OpenRead(filePath))
             using (var sha = SHA256.Create())
             {
