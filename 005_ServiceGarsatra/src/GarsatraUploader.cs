@@ -9,7 +9,6 @@ using Core.Data;
 
 using Core.Data.Managers;
 using Service.Core;
-using Core.Data.Metrica;
 using Core.Data.Helpers;
 using System.IO;
 using System.Windows;

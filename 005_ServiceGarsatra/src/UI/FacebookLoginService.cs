@@ -84,7 +84,7 @@ namespace Service.Garsatra.UI
             // If the state request fails or returns another response type, the state is null and
             // the URL goes out with an empty state value.
             string url = string.Format(GarsatraConstants.FacebookLoginRequest, UrlHelper.Encode(response?.State));
-            Process.Start(url);
+            browser.Navigate(url);
         }
 
         static void DeleteFacebookCookie()
