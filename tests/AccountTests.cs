@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
+using System.Text;
 using System.Threading.Tasks;
 using Core.Data.Helpers;
 using Newtonsoft.Json.Linq;
@@ -27,32 +27,24 @@ namespace Tests
     /// </summary>
     public class AccountTests
     {
-        private static readonly string ControlAddress = $"http://{Environment.GetEnvironmentVariable("STUB_HOST") ?? "127.0.0.1"}:" +
-                                                        $"{Environment.GetEnvironmentVariable("STUB_PORT") ?? "8888"}/_control/";
-
         public AccountTests()
         {
             StubServer.Use();
             GarsatraUploader.Logout();
         }
 
-        private static async Task<JObject> Control(string name, string query, string body = null)
+        /// <summary>
+        /// Calls a control of the stub's account API; a failed call throws.
+        /// </summary>
+        private static JObject Control(string name, string query, string body = null)
         {
-            using (var client = new HttpClient(new HttpClientHandler { UseProxy = false }))
-            using (var answer = body == null
-                       ? await client.GetAsync(ControlAddress + name + "?" + query)
-                       : await client.PostAsync(ControlAddress + name + "?" + query, new StringContent(body)))
-            {
-                var text = await answer.Content.ReadAsStringAsync();
-                Assert.True(answer.IsSuccessStatusCode, text);
-                return JObject.Parse(text);
-            }
+            return JObject.Parse(StubServer.Control(name + "?" + query, body == null ? null : Encoding.UTF8.GetBytes(body)));
         }
 
         private static async Task<string> SignInNewAccount()
         {
             var mail = $"user-{Guid.NewGuid():N}@filehost.example";
-            await Control("account_add", $"mail={mail}&password=secret");
+            Control("account_add", $"mail={mail}&password=secret");
             LoginManager.ProcessResponse(await new GarsatraLoginRequest(mail, "secret").Post());
             Assert.Equal(mail, Settings.Default.Email);
             return mail;
@@ -81,14 +73,14 @@ namespace Tests
         {
             var googleMail = $"google-{Guid.NewGuid():N}@filehost.example";
             var googleState = ((Service.Garsatra.API.Login.Google.GenerateStateResponse)await new Service.Garsatra.API.Login.Google.GenerateStateRequest().Post()).State;
-            var googleCode = (string)(await Control("oauth_consent", $"provider=google&state={googleState}&mail={googleMail}"))["code"];
+            var googleCode = (string)Control("oauth_consent", $"provider=google&state={googleState}&mail={googleMail}")["code"];
             LoginManager.ProcessResponse(await new GoogleLoginRequest(googleState, googleCode).Post());
             Assert.Equal(googleMail, Settings.Default.Email);
 
             GarsatraUploader.Logout();
             var facebookMail = $"facebook-{Guid.NewGuid():N}@filehost.example";
             var facebookState = ((Service.Garsatra.API.Login.Facebook.GenerateStateResponse)await new Service.Garsatra.API.Login.Facebook.GenerateStateRequest().Post()).State;
-            var facebookCode = (string)(await Control("oauth_consent", $"provider=facebook&state={facebookState}&mail={facebookMail}"))["code"];
+            var facebookCode = (string)Control("oauth_consent", $"provider=facebook&state={facebookState}&mail={facebookMail}")["code"];
             Assert.IsType<ErrorResponse>(await new GoogleLoginRequest(facebookState, facebookCode).Post());
             LoginManager.ProcessResponse(await new FacebookLoginRequest(facebookState, facebookCode).Post());
             Assert.Equal(facebookMail, Settings.Default.Email);
@@ -126,7 +118,7 @@ namespace Tests
             Assert.Equal(percents.OrderBy(r => r), percents);
             Assert.True(percents[0] > 0);
             Assert.Equal(100, percents.Last(), 6);
-            var account = await Control("account", "mail=" + mail);
+            var account = Control("account", "mail=" + mail);
             var file = Assert.Single(account["files"]);
             Assert.Equal(done.FileId, (string)file["id"]);
             Assert.Equal(folder, (string)file["folder_id"]);
@@ -151,7 +143,7 @@ namespace Tests
 
             Assert.IsType<CancelResponse>(await facade.Upload(path, null));
             Assert.InRange(last, 20, 99);
-            var account = await Control("account", "mail=" + mail);
+            var account = Control("account", "mail=" + mail);
             Assert.Empty(account["files"]);
             Assert.Equal(0, (int)account["uploads"]);
         }
@@ -163,7 +155,7 @@ namespace Tests
             await LicenseHelper.CheckUserAsync();
             AssertFreePlan();
 
-            await Control("account_plan", "mail=" + mail, "{\"isLimitsEnabled\": false, \"storageFtp\": true, \"maxFileSize\": 5}");
+            Control("account_plan", "mail=" + mail, "{\"isLimitsEnabled\": false, \"storageFtp\": true, \"maxFileSize\": 5}");
             await LicenseHelper.CheckUserAsync();
             Assert.False(LicenseHelper.IsLimitsEnabled);
             Assert.True(LicenseHelper.StorageFtp);
