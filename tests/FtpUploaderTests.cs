@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Runs against the FTP server that tests/servers starts on this machine.
+    /// Runs against the FTP server that tests/run starts on this machine.
     /// </summary>
     public class FtpUploaderTests
     {
