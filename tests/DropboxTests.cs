@@ -109,7 +109,7 @@ namespace Tests
 
             var privatePage = Assert.IsType<UploadSuccessResult>(await Upload(LinkType.PrivateUrlPage));
             Assert.Equal(Preview("shot_one (2).png"), privatePage.Url);
-            Assert.Null(privatePage.UrlShare);
+            Assert.Equal(privatePage.Url, privatePage.UrlShare);
 
             Assert.IsType<UploadFailResult>(await Upload(LinkType.PrivateUrlDirect));
             Assert.True(File.Exists(Path.Combine(AccountFolder, "Shots", "shot_one (3).png")));

@@ -9,7 +9,7 @@ namespace Service.Core
         public UploadSuccessResult(string url, string urlShare = null)
         {
             Url = url;
-            UrlShare = urlShare;
+            UrlShare = urlShare ?? url;
         }
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace Service.Core
         public string Url { get; }
 
         /// <summary>
-        /// The public link to share, when the service made one.
+        /// The link to share: the service's public link when it made one, else the file's own address.
         /// </summary>
         public string UrlShare { get; }
     }
