@@ -96,10 +96,9 @@ namespace Tests
             var devices = HardwareHelper.AudioDevices;
             Assert.Null(devices[0].id);
             Assert.Equal(LanguageManager.Instance.Video_NoSound, devices[0].name);
-            var system = devices.Where(r => r.isRender).ToList();
-            Assert.Equal(2, system.Count);
-            Assert.All(system, r => Assert.Equal("System", r.id));
-            Assert.All(system, r => Assert.Equal(LanguageManager.Instance.Video_DefaultSound, r.name));
+            var system = Assert.Single(devices, r => r.isRender);
+            Assert.Equal("System", system.id);
+            Assert.Equal(LanguageManager.Instance.Video_DefaultSound, system.name);
             Assert.Equal(new[] { "pcmC0D0c", TestDevices.CaptureId }, devices.Skip(1).Where(r => !r.isRender).Select(r => r.id));
             Assert.Equal(TestDevices.CaptureId, Settings.Default.Video_AudioSource1Id);
             Assert.Null(Settings.Default.Video_AudioSource2Id);

@@ -95,9 +95,9 @@ namespace Core.Common
 			{
 				uploadCommand.CommandFinished += (sender, args) => OnUploaded();
 
-				// Waits up to 60 seconds off the UI thread. On timeout the command is skipped, and so
-				// it is when preparation failed and cancelled the token.
-				if (WaitHandle.WaitAny(new[] { FileReadySignal.WaitHandle, Token.WaitHandle }, TimeSpan.FromSeconds(60)) == 0)
+				// Waits off the UI thread until the file is ready, however long zipping takes. The
+				// command is skipped when preparation failed and cancelled the token.
+				if (WaitHandle.WaitAny(new[] { FileReadySignal.WaitHandle, Token.WaitHandle }) == 0)
 				{
 					uploadCommand.Execute();
 				}
@@ -128,8 +128,7 @@ namespace Core.Common
 				OnFileReady();
 			} catch (Exception ex)
             {
-				// Cancelling makes a pending Process wait stop instead of hanging for the full 60
-				// seconds.
+				// Cancelling makes a pending Process wait stop instead of hanging.
 				Cts.Cancel();
 				LogManager.WriteExceptionToLog(nameof(UploadTask), nameof(PrepareFileToUpload), ex);
 			} finally

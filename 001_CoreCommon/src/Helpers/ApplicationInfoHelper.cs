@@ -38,10 +38,10 @@ namespace Core.Common.Helpers
                                 // Reads the key's default value; the App Paths subkey name itself
                                 // is not used as the path.
                                 string appPath = key.GetValue(null).ToString();
-                                if (appPath.Contains(".exe"))
+                                if (appPath.IndexOf(".exe", StringComparison.OrdinalIgnoreCase) >= 0)
                                 {
                                     //in some cases "_key.GetValue(null))" yields "path.exe" ","-1"
-                                    Regex r = new Regex("\\\"(?<noquote>.+)\\\"");
+                                    Regex r = new Regex("\\\"(?<noquote>.+?)\\\"");
                                     Match match = r.Match(appPath);
                                     // Without quotes the value is kept as is, so an unquoted path
                                     // followed by arguments fails File.Exists and is skipped.
@@ -343,9 +343,9 @@ namespace Core.Common.Helpers
 
                 if (key != null)
                 {
-                    // An empty default value becomes an empty command, which later fails to yield
-                    // a component path.
-                    pathToExecute = key.GetValue(null).ToString();
+                    // An empty or missing default value becomes an empty command, which later fails
+                    // to yield a component path.
+                    pathToExecute = Convert.ToString(key.GetValue(null));
                     result = true;
                     key.Close();
                 }

@@ -41,14 +41,17 @@ namespace Core.Common.Helpers
             AudioDevices.Add(new AudioDevice { id = null, name = LanguageManager.Instance.Video_NoSound });
             foreach (var device in Recorder.GetAudioDevices().Where(r=>r.isReady))
             {
-                // Every ready render device is replaced by the same "System" entry, so several
-                // render devices give several identical entries.
+                // Every ready render device stands for the same "System" entry, which is listed
+                // once.
                 if (device.isRender)
                 {
-                    AudioDevices.Add(new AudioDevice
+                    if (AudioDevices.All(r => r.id != "System"))
                     {
-                        name = LanguageManager.Instance.Video_DefaultSound, id = "System", isRender = true
-                    });
+                        AudioDevices.Add(new AudioDevice
+                        {
+                            name = LanguageManager.Instance.Video_DefaultSound, id = "System", isRender = true
+                        });
+                    }
                 }
                 else
                 {

@@ -70,10 +70,9 @@ namespace Core.Common.Update
                         var netVersion = SystemInfoHelper.GetNetFrameworkVersion();
                         ActualAssembly = is64Bit ? versions.FirstOrDefault(r => r.OSVersion.Version1.NetVersion.Version <= netVersion) : versions.FirstOrDefault(r => r.OSVersion.Version2.NetVersion.Version <= netVersion);
 
-                        if(ActualAssembly != null)
-                            ActualPath = is64Bit ? ActualAssembly.OSVersion.Version1 : ActualAssembly.OSVersion.Version2;
+                        ActualPath = ActualAssembly == null ? null : is64Bit ? ActualAssembly.OSVersion.Version1 : ActualAssembly.OSVersion.Version2;
 
-                        if (Environment.OSVersion.Version >= ActualPath.Version)
+                        if (ActualPath != null && Environment.OSVersion.Version >= ActualPath.Version)
                         {
                             if (ExeUpdater.IsExeToUpdate)
                             {

@@ -46,14 +46,15 @@ namespace Core.Common.Streaming.Recording
         #region Public Methods
 
         /// <summary>
-        /// Always builds a new recording method, replacing any earlier one without disposing it.
-        /// Returns false on failure or exception.
+        /// Always builds a new recording method, disposing any earlier one first. Returns false on
+        /// failure or exception.
         /// </summary>
         public bool Init()
         {
             bool isSuccess = false;
             try
             {
+                _recordingMethod?.Dispose();
                 _recordingMethod = new NewRecordingMethod();
                 isSuccess = _recordingMethod.Init();
 

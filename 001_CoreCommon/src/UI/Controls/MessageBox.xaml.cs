@@ -88,7 +88,10 @@ namespace Core.Common.UI.Controls
         private MessageBoxEx(string message, Icon image, MessageBoxButton buttons, string propertyName, ApplicationSettingsBase instance)
         {
             MessageBoxButton = buttons;
-            Image = image;
+            if (image != null)
+            {
+                Image = image;
+            }
             if (!string.IsNullOrEmpty(propertyName))
             {
                 Instance = instance ?? Properties.Settings.Default;
@@ -156,13 +159,14 @@ namespace Core.Common.UI.Controls
         public static MessageBoxResult Show(string message, Icon image = null, MessageBoxButton buttons = MessageBoxButton.OKCancel, string propertyName = null, ApplicationSettingsBase instance = null)
         {
             MessageBoxEx window = new MessageBoxEx(message, image, buttons, propertyName, instance);
-            // A remembered result other than None returns without showing the window, so the saved
-            // answer stands in for the user.
+            // A remembered result other than None closes the window unshown, so the saved answer
+            // stands in for the user.
             MessageBoxResult? propertyValue = (MessageBoxResult?)window.PropertyInfo?.GetValue(window.Instance);
             if (propertyValue != null)
             {
                 if (propertyValue != MessageBoxResult.None)
                 {
+                    window.Close();
                     return propertyValue.Value;
                 }
             }

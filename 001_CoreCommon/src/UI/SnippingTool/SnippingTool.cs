@@ -272,7 +272,7 @@ namespace Core.Common.UI.SnippingTool
                     {
                         var position = System.Windows.Forms.Cursor.Position;
                         NativeHelper.SetCursorPos(position.X - 1, position.Y);
-                        OnMouseMove?.Invoke(new Point(position.X, position.Y));
+                        OnMouseMove?.Invoke(new Point(position.X - 1, position.Y));
                         e.Handled = true;
                         break;
                     }
@@ -280,7 +280,7 @@ namespace Core.Common.UI.SnippingTool
                     {
                         var position = System.Windows.Forms.Cursor.Position;
                         NativeHelper.SetCursorPos(position.X, position.Y - 1);
-                        OnMouseMove?.Invoke(new Point(position.X, position.Y));
+                        OnMouseMove?.Invoke(new Point(position.X, position.Y - 1));
                         e.Handled = true;
                         break;
                     }
@@ -288,7 +288,7 @@ namespace Core.Common.UI.SnippingTool
                     {
                         var position = System.Windows.Forms.Cursor.Position;
                         NativeHelper.SetCursorPos(position.X + 1, position.Y);
-                        OnMouseMove?.Invoke(new Point(position.X, position.Y));
+                        OnMouseMove?.Invoke(new Point(position.X + 1, position.Y));
                         e.Handled = true;
                         break;
                     }
@@ -296,7 +296,7 @@ namespace Core.Common.UI.SnippingTool
                     {
                         var position = System.Windows.Forms.Cursor.Position;
                         NativeHelper.SetCursorPos(position.X, position.Y + 1);
-                        OnMouseMove?.Invoke(new Point(position.X, position.Y));
+                        OnMouseMove?.Invoke(new Point(position.X, position.Y + 1));
                         e.Handled = true;
                         break;
                     }
@@ -437,7 +437,7 @@ namespace Core.Common.UI.SnippingTool
             CapturedArea = Rectangle.Empty;
             // Callers always receive a final callback with a null image and an empty rect on
             // cancel, failure or completion. This happens before the handlers are cleared below.
-            OnCropResult(null, Int32Rect.Empty);
+            OnCropResult?.Invoke(null, Int32Rect.Empty);
             ReleaseAll();
             OnCropResult = null;
             OnMouseMove = null;

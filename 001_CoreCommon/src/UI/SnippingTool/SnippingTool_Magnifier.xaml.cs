@@ -137,7 +137,8 @@ namespace Core.Common.UI.SnippingTool
             {
                 var screen = ScreenHelper.GetScreenBoundsFromPoint(curPos);
 
-                // Reset on each move. SetContent hides all labels only while the flag is true.
+                // Reset on each move and set again during selection below. SetContent hides all
+                // labels only while the flag is true.
                 _instance.IsMagnifierInsideArea = false;
 
                 double left;
@@ -183,6 +184,11 @@ namespace Core.Common.UI.SnippingTool
                         else
                             top = curPos.Y - heightMagnifier - magnifierMargin;
                     }
+
+                    // The flag is set again when the loupe, placed beside the cursor, lies inside the
+                    // selection.
+                    _instance.IsMagnifierInsideArea = _instance.CapturedArea.Contains(
+                        new Rectangle((int)left, (int)top, (int)widthMagnifier, (int)heightMagnifier));
 
                     // NOSIZE leaves the size under the wheel's control, and NOACTIVATE keeps focus
                     // on the snipping surface.

@@ -405,28 +405,28 @@ namespace Core.Common.UI.SnippingTool
 
 		/// <summary>
 		/// Clips a native rect to the overlay so a window that hangs off screen is not highlighted
-		/// beyond the dimmed area. Each edge is compared in DIPs.
+		/// beyond the dimmed area. Each edge is compared in DIPs and set back in pixels.
 		/// </summary>
 		private RECT CorrectPosition(RECT rect)
 		{
 			if (rect.Left / DpiHelper.CurrentScale.Width < Left)
 			{
-				rect.Left = (int)Left;
+				rect.Left = (int)(Left * DpiHelper.CurrentScale.Width);
 			}
 
 			if (rect.Top / DpiHelper.CurrentScale.Height < Top)
 			{
-				rect.Top = (int)Top;
+				rect.Top = (int)(Top * DpiHelper.CurrentScale.Height);
 			}
 
 			if (rect.Right / DpiHelper.CurrentScale.Width > Left + ActualWidth)
 			{
-				rect.Right = (int)(Left + ActualWidth * DpiHelper.CurrentScale.Width);
+				rect.Right = (int)((Left + ActualWidth) * DpiHelper.CurrentScale.Width);
 			}
 
 			if (rect.Bottom / DpiHelper.CurrentScale.Height > Top + ActualHeight)
 			{
-				rect.Bottom = (int)(Top + ActualHeight * DpiHelper.CurrentScale.Height);
+				rect.Bottom = (int)((Top + ActualHeight) * DpiHelper.CurrentScale.Height);
 			}
 
 			return rect;
