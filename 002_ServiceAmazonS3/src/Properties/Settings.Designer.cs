@@ -21,6 +21,7 @@ namespace Service.AmazonS3.Properties {
         }
         
         public override void Upgrade() {
+            base.Upgrade();
             if (Default.BucketList == null) {
                 Default.BucketList = new global::System.Collections.ObjectModel.ObservableCollection<string>();
             }
