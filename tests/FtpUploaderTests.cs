@@ -11,12 +11,13 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Runs against the FTP server that tests/run starts on this machine.
+    /// Runs against the FTP servers that tests/run starts on this machine.
     /// </summary>
     public class FtpUploaderTests
     {
         private static readonly string Host = Environment.GetEnvironmentVariable("FTP_HOST") ?? "127.0.0.1";
         private static readonly ushort Port = ushort.Parse(Environment.GetEnvironmentVariable("FTP_PORT") ?? "2121");
+        private static readonly ushort ActivePort = ushort.Parse(Environment.GetEnvironmentVariable("FTP_ACTIVE_PORT") ?? "2122");
         private static readonly string User = Environment.GetEnvironmentVariable("FTP_USER") ?? "ftptest";
         private static readonly string Password = Environment.GetEnvironmentVariable("FTP_PASSWORD") ?? "ftpsecret";
 
@@ -64,6 +65,36 @@ namespace Tests
             Assert.Equal($"https://files.example/{directory}/shot_one_1.png", second.Url);
             Assert.Equal(File.ReadAllBytes(file), Download(directory, "shot_one.png"));
             Assert.Equal(File.ReadAllBytes(file), Download(directory, "shot_one_1.png"));
+        }
+
+        [Fact]
+        public async Task WithPassiveModeOffTheListingAndUploadUseActiveMode()
+        {
+            var directory = UseServer(Password, false);
+            MakeDirectory(directory);
+            Settings.Default.Port = ActivePort;
+            Settings.Default.IsPassiveMode = false;
+            var file = TestFiles.Create("active.png", 900);
+
+            var result = Assert.IsType<UploadSuccessResult>(await FTPUploader.Instance.UploadFile(new UploadParameters(file)));
+
+            Assert.Equal($"https://files.example/{directory}/active.png", result.Url);
+            Assert.Equal(File.ReadAllBytes(file), Download(directory, "active.png"));
+        }
+
+        [Fact]
+        public async Task AFileOpenForReadingElsewhereIsUploaded()
+        {
+            var directory = UseServer(Password, true);
+            MakeDirectory(directory);
+            var file = TestFiles.Create("open.png", 700);
+
+            using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.IsType<UploadSuccessResult>(await FTPUploader.Instance.UploadFile(new UploadParameters(file)));
+            }
+
+            Assert.Equal(File.ReadAllBytes(file), Download(directory, "open.png"));
         }
 
         [Fact]

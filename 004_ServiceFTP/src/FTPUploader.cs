@@ -218,7 +218,7 @@ namespace Service.FTP
 
             using (Stream requestStream = await request.GetRequestStreamAsync())
             {
-                using (FileStream fileStream = new FileStream(filePath, FileMode.Open))
+                using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     int bytesRead;
 
@@ -236,6 +236,7 @@ namespace Service.FTP
         {
             FtpWebRequest webRequest = (FtpWebRequest)WebRequest.Create(request);
             webRequest.Credentials = credentials;
+            webRequest.UsePassive = Settings.Default.IsPassiveMode;
             webRequest.Method = WebRequestMethods.Ftp.ListDirectory;
 
             using (WebResponse webResponse = await webRequest.GetResponseAsync())
