@@ -203,7 +203,7 @@ namespace Service.Garsatra
                         return;
                     using (var ms = new MemoryStream(previewBytes))
                     {
-                        var sizeImage = new Bitmap(ms);
+                        using var sizeImage = new Bitmap(ms);
                         Size size;
                         // Scales the shorter side down to 400 px and keeps the aspect ratio.
                         // 1000x3000 becomes 400x1200, and images with a shorter side of 400 or
