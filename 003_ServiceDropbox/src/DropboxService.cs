@@ -128,8 +128,10 @@ namespace Service.Dropbox
                     return await ListDirectory();
                 }
 
-                // Other listing errors return null without logging, so callers must handle null as
+                // Other listing errors are logged and return null, so callers must handle null as
                 // well as an empty list.
+                LogManager.WriteExceptionToLog(ex);
+
                 return null;
             }
             catch (Exception ex)

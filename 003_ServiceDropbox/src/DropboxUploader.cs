@@ -137,9 +137,9 @@ namespace Service.Dropbox
             const string domen = @"https://www.dropbox.com";
             const string newDomen = @"https://dl.dropboxusercontent.com";
 
-            // Only the last "?dl=0" is removed; a link without it is returned unchanged, with the
-            // domain not swapped.
-            var end = url.LastIndexOf(oldEnd, StringComparison.Ordinal);
+            // Only the last "?dl=0" is removed; a link without it, or no link, is returned
+            // unchanged, with the domain not swapped.
+            var end = url?.LastIndexOf(oldEnd, StringComparison.Ordinal) ?? -1;
 
             if (end == -1)
             {
