@@ -82,18 +82,8 @@ namespace Core.Common.UI.SnippingTool
         {
             // Overlay bounds are in DIPs, but ClipCursor takes physical pixels. At scale 1.25 a
             // 1536-DIP-wide overlay clips to 1920 pixels.
-            var left = Selector.Left;
             var scale = DpiHelper.CurrentScale;
-            var x = left * scale.Width;
-            var top = Selector.Top;
-            scale = DpiHelper.CurrentScale;
-            var y = top * scale.Height;
-            var width = Selector.Width;
-            scale = DpiHelper.CurrentScale;
-            var scaledWidth = width * scale.Width;
-            var height = Selector.Height;
-            scale = DpiHelper.CurrentScale;
-            NativeHelper.ClipCursor(x, y, scaledWidth, height * scale.Height);
+            NativeHelper.ClipCursor(Selector.Left * scale.Width, Selector.Top * scale.Height, Selector.Width * scale.Width, Selector.Height * scale.Height);
         }
 
         public void StartSnip(Action<BitmapSource, Int32Rect> onCropResult, bool isFrozen = false)
@@ -116,16 +106,16 @@ namespace Core.Common.UI.SnippingTool
                 Selector.Show();
                 if (Settings.Default.CropProperties.IsShowMagnifier)
                 {
-                    var window = new SnippingTool_Magnifier(this);
+                    var magnifier = new SnippingTool_Magnifier(this);
                     // Owned by the overlay, so these windows close with it.
-                    window.Owner = Selector;
-                    window.Show();
+                    magnifier.Owner = Selector;
+                    magnifier.Show();
                 }
                 if (Settings.Default.CropProperties.IsShowTooltip)
                 {
-                    var window2 = new SnippingTool_Hint(this, isFrozen);
-                    window2.Owner = Selector;
-                    window2.Show();
+                    var hint = new SnippingTool_Hint(this, isFrozen);
+                    hint.Owner = Selector;
+                    hint.Show();
                 }
                 OnMouseLeftButtonDown += ClipCursorToOverlay;
                 SetupGlobalMouseHook();
@@ -147,11 +137,7 @@ namespace Core.Common.UI.SnippingTool
             using (var bitmap = CopyFromScreenRect(area))
             {
                 var source = bitmap.ToImageSource() as BitmapSource;
-                if (onCropResult == null)
-                {
-                    return;
-                }
-                onCropResult(source, area);
+                onCropResult?.Invoke(source, area);
             }
         }
 
@@ -260,8 +246,7 @@ namespace Core.Common.UI.SnippingTool
 
         internal void ProcessKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            var key = e.Key;
-            switch (key)
+            switch (e.Key)
             {
                 case Key.Escape:
                     Abort();
@@ -347,10 +332,10 @@ namespace Core.Common.UI.SnippingTool
             // The overlay is closed before the live path copies the screen, so it does not appear
             // in the result. The cursor clip and mouse hook are also released here.
             ReleaseAll();
-            var int32Rect = GetInt32Rect();
+            var area = GetInt32Rect();
             if (_isFrozen)
             {
-                using (var bitmap = new Bitmap(int32Rect.Width, int32Rect.Height, PixelFormat.Format32bppArgb))
+                using (var bitmap = new Bitmap(area.Width, area.Height, PixelFormat.Format32bppArgb))
                 {
                     using (var graphics = Graphics.FromImage(bitmap))
                     {
@@ -358,28 +343,18 @@ namespace Core.Common.UI.SnippingTool
                         // coordinates are shifted into bitmap coordinates. With a left monitor
                         // making VirtualScreen.X = -1920, an area at X = 100 is read from bitmap
                         // column 2020.
-                        var sourceRect = new Rectangle(int32Rect.X - System.Windows.Forms.SystemInformation.VirtualScreen.X, int32Rect.Y - System.Windows.Forms.SystemInformation.VirtualScreen.Y, int32Rect.Width, int32Rect.Height);
+                        var sourceRect = new Rectangle(area.X - System.Windows.Forms.SystemInformation.VirtualScreen.X, area.Y - System.Windows.Forms.SystemInformation.VirtualScreen.Y, area.Width, area.Height);
                         graphics.DrawImage(FrozenBackground, new Rectangle(0, 0, bitmap.Width, bitmap.Height), sourceRect, GraphicsUnit.Pixel);
                     }
                     var source = bitmap.ToImageSource() as BitmapSource;
-                    var action = OnCropResult;
-                    if (action == null)
-                    {
-                        return;
-                    }
-                    action(source, int32Rect);
+                    OnCropResult?.Invoke(source, area);
                     return;
                 }
             }
-            using (var bitmap2 = CopyFromScreenRect(int32Rect))
+            using (var bitmap = CopyFromScreenRect(area))
             {
-                var source2 = bitmap2.ToImageSource() as BitmapSource;
-                var action = OnCropResult;
-                if (action == null)
-                {
-                    return;
-                }
-                action(source2, int32Rect);
+                var source = bitmap.ToImageSource() as BitmapSource;
+                OnCropResult?.Invoke(source, area);
             }
         }
 
@@ -403,12 +378,7 @@ namespace Core.Common.UI.SnippingTool
             try
             {
                 Selector?.Close();
-                var action = OnRelease;
-                if (action == null)
-                {
-                    return;
-                }
-                action();
+                OnRelease?.Invoke();
             }
             finally
             {
@@ -481,28 +451,28 @@ namespace Core.Common.UI.SnippingTool
 
         private Bitmap CaptureCursor()
         {
-            var pci = default(NativeHelper.CURSORINFO);
-            pci.cbSize = Marshal.SizeOf(pci);
-            if (!NativeHelper.GetCursorInfo(out pci))
+            var cursorInfo = default(NativeHelper.CURSORINFO);
+            cursorInfo.cbSize = Marshal.SizeOf(cursorInfo);
+            if (!NativeHelper.GetCursorInfo(out cursorInfo))
             {
                 return null;
             }
             // A flags value of 1 is CURSOR_SHOWING. A hidden cursor yields null and nothing is
             // drawn.
-            if (pci.flags != 1)
+            if (cursorInfo.flags != 1)
             {
                 return null;
             }
-            var iconHandle = NativeHelper.CopyIcon(pci.hCursor);
+            var iconHandle = NativeHelper.CopyIcon(cursorInfo.hCursor);
             if (iconHandle == IntPtr.Zero)
             {
                 return null;
             }
-            if (!NativeHelper.GetIconInfo(iconHandle, out var piconinfo))
+            if (!NativeHelper.GetIconInfo(iconHandle, out var iconInfo))
             {
                 return null;
             }
-            using (var image = Image.FromHbitmap(piconinfo.hbmMask))
+            using (var image = Image.FromHbitmap(iconInfo.hbmMask))
             {
                 // A mask twice as tall as wide is a monochrome cursor: the AND mask is the top
                 // half and the XOR mask the bottom half. The loop reads a 32-wide, 64-tall mask.
@@ -515,23 +485,23 @@ namespace Core.Common.UI.SnippingTool
                     {
                         for (var j = 0; j < 32; j++)
                         {
-                            var pixel = image.GetPixel(j, i);
-                            var pixel2 = image.GetPixel(j, i + 32);
+                            var andPixel = image.GetPixel(j, i);
+                            var xorPixel = image.GetPixel(j, i + 32);
                             // AND white with XOR black leaves the screen unchanged, so it becomes
                             // transparent. AND black takes the XOR colour. AND white with XOR
                             // white inverts the screen, which a bitmap cannot express, so a fixed
                             // contrasting colour is used.
-                            if (pixel == white && pixel2 == black)
+                            if (andPixel == white && xorPixel == black)
                             {
                                 bitmap.SetPixel(j, i, Color.Transparent);
                             }
-                            else if (pixel == black)
+                            else if (andPixel == black)
                             {
-                                bitmap.SetPixel(j, i, pixel2);
+                                bitmap.SetPixel(j, i, xorPixel);
                             }
                             else
                             {
-                                bitmap.SetPixel(j, i, (pixel2 == black) ? white : black);
+                                bitmap.SetPixel(j, i, (xorPixel == black) ? white : black);
                             }
                         }
                     }
@@ -562,13 +532,10 @@ namespace Core.Common.UI.SnippingTool
             // Hook points are physical pixels. They are turned into DIPs to clamp against the
             // overlay's WPF bounds, then scaled back. At scale 1.5 with an overlay 1920 DIPs wide
             // at Left 0, hook x = 3000 becomes 2000, is clamped to 1920, and is returned as 2880.
-            var result = new Point(hookPoint.x, hookPoint.y);
-            var x = result.X;
             var scale = DpiHelper.CurrentScale;
-            result.X = x / scale.Width;
-            var y = result.Y;
-            scale = DpiHelper.CurrentScale;
-            result.Y = y / scale.Height;
+            var result = new Point(hookPoint.x, hookPoint.y);
+            result.X /= scale.Width;
+            result.Y /= scale.Height;
             var right = Selector.ActualWidth + Selector.Left;
             var bottom = Selector.ActualHeight + Selector.Top;
             if (result.X > right)
@@ -587,12 +554,8 @@ namespace Core.Common.UI.SnippingTool
             {
                 result.Y = Selector.Top;
             }
-            x = result.X;
-            scale = DpiHelper.CurrentScale;
-            result.X = x * scale.Width;
-            y = result.Y;
-            scale = DpiHelper.CurrentScale;
-            result.Y = y * scale.Height;
+            result.X *= scale.Width;
+            result.Y *= scale.Height;
             return result;
         }
 
@@ -618,9 +581,8 @@ namespace Core.Common.UI.SnippingTool
 
         private void OnMouseEvents(object s, EventHook.MouseEventArgs e)
         {
-            var message = e.Message;
             // Only moves are forwarded. Clicks reach the overlay through its own WPF events.
-            if (message != MouseMessages.WM_MOUSEMOVE)
+            if (e.Message != MouseMessages.WM_MOUSEMOVE)
             {
                 return;
             }
@@ -631,7 +593,7 @@ namespace Core.Common.UI.SnippingTool
                 var point = CorrectPoint(e.Point);
                 // Listeners are notified only when the clamped point changes. Moves outside the
                 // overlay that clamp to the same edge point are dropped.
-                if (!(point == _currentPoint))
+                if (point != _currentPoint)
                 {
                     _currentPoint = point;
                     OnMouseMove?.Invoke(_currentPoint);
