@@ -77,7 +77,7 @@ namespace Core.Common.UI.SnippingTool
             // are bold, e.g. "a<b>b</b>c" gives plain "a", bold "b", plain "c". Unbalanced markers
             // shift the alternation.
             string[] parts = text.Split(new[] { "<b>", "</b>" }, StringSplitOptions.None);
-            bool ind = false;
+            bool isBold = false;
 
             // Text must be cleared before adding inlines, otherwise the plain string stays in
             // front of them.
@@ -85,7 +85,7 @@ namespace Core.Common.UI.SnippingTool
 
             foreach (string part in parts)
             {
-                if (ind)
+                if (isBold)
                 {
                     MagnifierHint.Inlines.Add(new Bold(new Run(part)));
                 }
@@ -94,7 +94,7 @@ namespace Core.Common.UI.SnippingTool
                     MagnifierHint.Inlines.Add(new Run(part));
                 }
 
-                ind = !ind;
+                isBold = !isBold;
             }
         }
 
@@ -115,13 +115,11 @@ namespace Core.Common.UI.SnippingTool
 
                 double curTop,
                        curLeft;
-                       
-                const float shift = 10f;
 
                 double width = this.Width * DpiHelper.CurrentScale.Width;
                 double height = this.Height * DpiHelper.CurrentScale.Height;
                 // The 10-unit gap is scaled by the DPI factor, e.g. 15 pixels at 150 percent.
-                float formOffset = shift * DpiHelper.CurrentScale.Height;
+                float formOffset = SnippingTool.PopupOffset * DpiHelper.CurrentScale.Height;
 
                 // Prefer placing the hint above and left of the cursor; it flips to the right or
                 // below only when it would cross the screen's left or top edge.
@@ -160,9 +158,7 @@ namespace Core.Common.UI.SnippingTool
                 return false;
             }
 
-            var selector = (Window)_instance.Selector;
-
-            Window magnifier = selector?
+            Window magnifier = _instance.Selector?
                 .OwnedWindows
                 .Cast<Window>()
                 .FirstOrDefault(r => r is SnippingTool_Magnifier);

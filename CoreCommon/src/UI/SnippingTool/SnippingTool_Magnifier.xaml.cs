@@ -148,7 +148,7 @@ namespace Core.Common.UI.SnippingTool
                 // the edge tests use the same units.
                 var widthMagnifier = Width * DpiHelper.CurrentScale.Width;
                 var heightMagnifier = Height * DpiHelper.CurrentScale.Height;
-                float magnifierMargin = 10f * DpiHelper.CurrentScale.Height;
+                float magnifierMargin = SnippingTool.PopupOffset * DpiHelper.CurrentScale.Height;
 
                 // During selection the loupe goes on the side the selection is being dragged
                 // towards. It flips to the other side of the cursor only when it would leave the
@@ -229,9 +229,8 @@ namespace Core.Common.UI.SnippingTool
                     {
                         SwapVisibility(_instance.IsClicked);
 
-                        // (7, 7) is the centre of the 15 by 15 patch, which is the pixel under the
-                        // cursor.
-                        var color = MediaHelper.ToHexString(magnifier.GetPixel(7, 7));
+                        // The patch's centre is the pixel under the cursor.
+                        var color = MediaHelper.ToHexString(magnifier.GetPixel(MagnifierRadius, MagnifierRadius));
                         ColorLabel.Content = $"#{color}";
                         CoordsLabel.Content = $"{curPos.X}, {curPos.Y}";
                     }
@@ -261,9 +260,9 @@ namespace Core.Common.UI.SnippingTool
                 var x = Convert.ToInt32(point.X) - SWF.SystemInformation.VirtualScreen.X - MagnifierRadius;
                 var y = Convert.ToInt32(point.Y) - SWF.SystemInformation.VirtualScreen.Y - MagnifierRadius;
 
-                var cropProperties = new Rectangle(x, y, MagnifierWidth, MagnifierWidth);
+                var cropArea = new Rectangle(x, y, MagnifierWidth, MagnifierWidth);
 
-                return MediaHelper.Crop(_instance.FrozenBackground, cropProperties);
+                return MediaHelper.Crop(_instance.FrozenBackground, cropArea);
             }
             catch (Exception e)
             {

@@ -553,17 +553,17 @@ namespace Core.Common.UI.SnippingTool
 		{
 			try
 			{
-				var hwndRects = TopLvlWindows
+				var hwnds = TopLvlWindows
 						.Where(r => r.Value.Contains(point))
 						.Select(r => r.Key)
 						.ToList();
 
 				RECT rect;
 
-				if (hwndRects.Any())
+				if (hwnds.Any())
 				{
-					var hwd = GetTopmostHwnd(hwndRects);
-					rect = TopLvlWindows[hwd];
+					var hwnd = GetTopmostHwnd(hwnds);
+					rect = TopLvlWindows[hwnd];
 				}
 				else
 				{
