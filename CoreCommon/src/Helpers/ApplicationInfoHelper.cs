@@ -137,18 +137,18 @@ namespace Core.Common.Helpers
             // size counts filled slots; the array is sized for the worst case and trimmed after
             // the loop.
             int size = 0;
-            var ais = new ApplicationInfo[progIds.Count];
+            var apps = new ApplicationInfo[progIds.Count];
             foreach (var progid in progIds)
             {
-                ApplicationInfo ai;
-                if (GetApplicationInfo(progid, out ai))
+                ApplicationInfo app;
+                if (GetApplicationInfo(progid, out app))
                 {
-                    ais[size++] = ai;
+                    apps[size++] = app;
                 }
             }
-            var new_ais = new ApplicationInfo[size];
-            System.Array.Copy(ais, new_ais, size);
-            return new_ais;
+            var result = new ApplicationInfo[size];
+            System.Array.Copy(apps, result, size);
+            return result;
         }
 
         #region "Open With process"
@@ -302,20 +302,20 @@ namespace Core.Common.Helpers
             string cmdFromRegistry;
             if (GetCommand(progid, out cmdFromRegistry))
             {
-                string exePath = null;
-                string cmpPath = null;
+                string pathToExecute = null;
+                string componentPath = null;
                 string name = null;
 
                 // Short-circuit order matters: the friendly name is only looked up after a
                 // component path was found.
-                result = GetExecutablePath(cmdFromRegistry, out exePath)
-                            && GetComponentPath(cmdFromRegistry, out cmpPath)
-                            && GetFriendlyName(cmpPath, out name);
+                result = GetExecutablePath(cmdFromRegistry, out pathToExecute)
+                            && GetComponentPath(cmdFromRegistry, out componentPath)
+                            && GetFriendlyName(componentPath, out name);
 
                 if (result)
                 {
-                    info.ComponentPath = cmpPath;
-                    info.PathToExecute = exePath;
+                    info.ComponentPath = componentPath;
+                    info.PathToExecute = pathToExecute;
                     info.FriendlyName = name;
                 }
             }
@@ -442,17 +442,17 @@ namespace Core.Common.Helpers
         /// <summary>
         /// Gets application component file description
         /// </summary>
-        /// <param name="component_to_extract">Application component path</param>		
-        private static bool GetFriendlyName(string component_to_extract, out string friendly_name)
+        /// <param name="componentPath">Application component path</param>		
+        private static bool GetFriendlyName(string componentPath, out string friendlyName)
         {
             // If the version lookup throws, this method returns false and the caller drops the
             // application.
             bool result = true;
-            friendly_name = Path.GetFileName(component_to_extract);
+            friendlyName = Path.GetFileName(componentPath);
 
             try
             {
-                friendly_name = TryGetFriendlyName(component_to_extract);
+                friendlyName = TryGetFriendlyName(componentPath);
             }
             catch
             {
@@ -462,11 +462,11 @@ namespace Core.Common.Helpers
             return result;
         }
 
-        private static string TryGetFriendlyName(string component_to_extract)
+        private static string TryGetFriendlyName(string componentPath)
         {
             // FileDescription may be null or empty for files without a version resource, and that
             // value is still returned.
-            return FileVersionInfo.GetVersionInfo(component_to_extract).FileDescription;
+            return FileVersionInfo.GetVersionInfo(componentPath).FileDescription;
         }
         #endregion
         /// <summary>

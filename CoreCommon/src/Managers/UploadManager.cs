@@ -247,10 +247,10 @@ namespace Core.Common.Managers
 			// Switches the default service for the account window only, then restores the user's
 			// choice; the order of save, reset, show and restore matters.
 			GetDefaultService();
-			var temp = Service;
+			var previousService = Service;
 			ResetToGarsatra();
 			WindowsManager.ShowAccountWindow();
-			Service = temp;
+			Service = previousService;
 			SetDefaultService();
 		}
 		private static void ResetToGarsatra()

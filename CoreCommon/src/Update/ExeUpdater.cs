@@ -88,14 +88,14 @@ namespace Core.Common.Update
                             File.Create(tempFile).Close();
                         }
 
-                        var process = new ProcessStartInfo("msiexec.exe")
+                        var startInfo = new ProcessStartInfo("msiexec.exe")
                         {
                             UseShellExecute = true,
                             Arguments = "/i \"" + _installerPath + "\" /qn LAUNCHAPPONEXIT=0",
                             Verb = "runas"
                         };
 
-                        Process.Start(process);
+                        Process.Start(startInfo);
                         ApplicationManager.Instance.Shutdown();
                     }
                     catch (Exception e)

@@ -64,13 +64,13 @@ namespace Core.Common.Update
                 {
                     try
                     {
-                        var is64Bit = Environment.OSVersion.Version >= new Version("6.2");
-                        var versions = is64Bit ? SerializationHelper.XmlToObject<List<ActualAssemblyInfo>>(actualListOfAssemblies).OrderByDescending(r => r.OSVersion.Version1.NetVersion.Version) : SerializationHelper.XmlToObject<List<ActualAssemblyInfo>>(actualListOfAssemblies).OrderByDescending(r => r.OSVersion.Version2.NetVersion.Version);
+                        var isWindows8OrLater = Environment.OSVersion.Version >= new Version("6.2");
+                        var versions = isWindows8OrLater ? SerializationHelper.XmlToObject<List<ActualAssemblyInfo>>(actualListOfAssemblies).OrderByDescending(r => r.OSVersion.Version1.NetVersion.Version) : SerializationHelper.XmlToObject<List<ActualAssemblyInfo>>(actualListOfAssemblies).OrderByDescending(r => r.OSVersion.Version2.NetVersion.Version);
 
                         var netVersion = SystemInfoHelper.GetNetFrameworkVersion();
-                        ActualAssembly = is64Bit ? versions.FirstOrDefault(r => r.OSVersion.Version1.NetVersion.Version <= netVersion) : versions.FirstOrDefault(r => r.OSVersion.Version2.NetVersion.Version <= netVersion);
+                        ActualAssembly = isWindows8OrLater ? versions.FirstOrDefault(r => r.OSVersion.Version1.NetVersion.Version <= netVersion) : versions.FirstOrDefault(r => r.OSVersion.Version2.NetVersion.Version <= netVersion);
 
-                        ActualPath = ActualAssembly == null ? null : is64Bit ? ActualAssembly.OSVersion.Version1 : ActualAssembly.OSVersion.Version2;
+                        ActualPath = ActualAssembly == null ? null : isWindows8OrLater ? ActualAssembly.OSVersion.Version1 : ActualAssembly.OSVersion.Version2;
 
                         if (ActualPath != null && Environment.OSVersion.Version >= ActualPath.Version)
                         {
