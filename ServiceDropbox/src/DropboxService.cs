@@ -108,11 +108,11 @@ namespace Service.Dropbox
 
                     using (var dbClient = new DropboxClient(Settings.Default.AccessToken, config))
                     {
-                        var request = await dbClient.Files.ListFolderAsync(Settings.Default.Directory);
+                        var result = await dbClient.Files.ListFolderAsync(Settings.Default.Directory);
 
                         // Only folders are returned, sorted by name; files in the directory are
                         // dropped.
-                        return request.Entries.Where(r => r.AsFolder != null).Select(r => r.Name).OrderBy(r => r);
+                        return result.Entries.Where(r => r.AsFolder != null).Select(r => r.Name).OrderBy(r => r);
                     }
                 }
             }

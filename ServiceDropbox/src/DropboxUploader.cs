@@ -83,7 +83,7 @@ namespace Service.Dropbox
 
                             if (linkType.HasValue)
                             {
-                                switch (linkType.GetValueOrDefault())
+                                switch (linkType.Value)
                                 {
                                     case LinkType.PublicUrlPage:
                                         // GetSharedLink may return null, in which case the result

@@ -232,9 +232,9 @@ namespace Service.FTP
             }
         }
 
-        private static async Task<HashSet<string>> ListDir(Uri request, ICredentials credentials)
+        private static async Task<HashSet<string>> ListDir(Uri uri, ICredentials credentials)
         {
-            FtpWebRequest webRequest = (FtpWebRequest)WebRequest.Create(request);
+            FtpWebRequest webRequest = (FtpWebRequest)WebRequest.Create(uri);
             webRequest.Credentials = credentials;
             webRequest.UsePassive = Settings.Default.IsPassiveMode;
             webRequest.Method = WebRequestMethods.Ftp.ListDirectory;
@@ -248,18 +248,18 @@ namespace Service.FTP
                     if (stream == null) return null;
                     using (StreamReader reader = new StreamReader(stream))
                     {
-                        var directories = new HashSet<string>();
+                        var names = new HashSet<string>();
 
-                        var directory = await reader.ReadLineAsync();
+                        var name = await reader.ReadLineAsync();
                         // Stops at end of stream or at the first empty line, so names after a
                         // blank line are not collected.
-                        while (!String.IsNullOrEmpty(directory))
+                        while (!String.IsNullOrEmpty(name))
                         {
-                            directories.Add(directory);
-                            directory = await reader.ReadLineAsync();
+                            names.Add(name);
+                            name = await reader.ReadLineAsync();
                         }
 
-                        return directories;
+                        return names;
                     }
                 }
             }

@@ -91,9 +91,7 @@ namespace Service.Garsatra.UI
         {
             var cookie = "c_user=; expires={0:R}; path=/; domain=.facebook.com";
             cookie = string.Format(cookie, DateTime.UtcNow.AddDays(-1).ToString("R"));
-            string urlString = "https://www.facebook.com";
-            Uri uri = new Uri(urlString);
-            Application.SetCookie(uri, cookie);
+            Application.SetCookie(new Uri("https://www.facebook.com"), cookie);
         }
 
         /// <summary>
